@@ -25,12 +25,12 @@ namespace KIgVariaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA, g_valueB;
+        private string g_server, g_port;
         //--------------------------------
         #region Inicializa COM +
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // ProgramLogin returns 0 rather than throwing on connection loss or timeout, so a
             // dropped link during re-login is not caught here; the retried call that follows is
             // the one that fails.
@@ -313,13 +313,13 @@ namespace KIgVariaBD
         /// Each call opens a new channel and drops the reference to the old one without closing it.
         /// The settings are stored for InicializaServer.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
             // The contract has SessionMode.Required, so a new channel starts a new session. That
             // is why every retry logs in again first.
-            com = new ServiceWrapper<KIgVariaBD.ServiceReference.IKIgVariaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KIgVariaBD.ServiceReference.IKIgVariaWCF>(server, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
