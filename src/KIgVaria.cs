@@ -34,7 +34,7 @@ namespace KIgVariaBD
             // ProgramLogin returns 0 rather than throwing on connection loss or timeout, so a
             // dropped link during re-login is not caught here; the retried call that follows is
             // the one that fails.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == (int) 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -339,7 +339,7 @@ namespace KIgVariaBD
 
                 int data;
                 data = com.ProgramLogin(data_pIN, out  data_pOUT, out p_txtError);
-                p_data_out = (object)data_pOUT;
+                p_data_out = data_pOUT;
                 
                 return data;
             }
@@ -349,15 +349,15 @@ namespace KIgVariaBD
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
-                return (int)0;
+                return 0;
             }
             catch (System.TimeoutException e)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = e.Message;
-                return (int) 0;
+                return 0;
             }
             catch (Exception ex)
             {
@@ -379,15 +379,13 @@ namespace KIgVariaBD
 
             try
             {
-                object[] data, DatapOUT;
-
-                data = datapIN;
+                object[] DatapOUT;
 
                 int dataOUT;
-                dataOUT = com.Generic(data, out DatapOUT);
+                dataOUT = com.Generic(datapIN, out DatapOUT);
 
-            pDataOUT = (object)DatapOUT;
-            return dataOUT;
+                pDataOUT = DatapOUT;
+                return dataOUT;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -469,7 +467,7 @@ namespace KIgVariaBD
             {
                 dataIN = (object[])pArrPrograma;
                 com.BuscarPathProgramaArreglo(dataIN, pStParams, pStTipUsua, pStCodUsua,out dataOUT);
-                pDataOUT = (object)dataOUT;
+                pDataOUT = dataOUT;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -499,9 +497,7 @@ namespace KIgVariaBD
             try
             {
                 dataIN = (object[])pDataIN;
-                int dataOUT;
-                dataOUT = com.GenerarRMT(dataIN);
-                return dataOUT;
+                return com.GenerarRMT(dataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -566,7 +562,7 @@ namespace KIgVariaBD
                 int data;
                 data = com.EjecutarSQL(dataIN,out dataOUT,out pStError);
 
-                pDataOUT = (object)dataOUT;
+                pDataOUT = dataOUT;
                 return data;
 
             }
@@ -585,7 +581,7 @@ namespace KIgVariaBD
                 int data2;
                 data2 = com.EjecutarSQL(dataIN2, out dataOUT2, out pStError);
 
-                pDataOUT = (object)dataOUT2;
+                pDataOUT = dataOUT2;
                 return data2;
 
             }
@@ -600,7 +596,7 @@ namespace KIgVariaBD
                 int data2;
                 data2 = com.EjecutarSQL(dataIN2, out dataOUT2, out pStError);
 
-                pDataOUT = (object)dataOUT2;
+                pDataOUT = dataOUT2;
                 return data2;
             }
             catch (Exception ex)
