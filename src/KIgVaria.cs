@@ -310,13 +310,17 @@ namespace KIgVariaBD
         public KIgVaria() { }
 
         /// <summary>
-        /// Each call opens a new channel and drops the reference to the old one without closing it.
+        /// Each call aborts the old channel, if any, and opens a new one.
         /// The settings are stored for InicializaServer.
         /// </summary>
         public void Set_Appserver(string server, string port)
         {
             g_server = server;
             g_port = port;
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             // The contract has SessionMode.Required, so a new channel starts a new session. That
             // is why every retry logs in again first.
             com = new ServiceWrapper<KIgVariaBD.ServiceReference.IKIgVariaWCF>(server, port).Channel;

@@ -173,11 +173,23 @@ namespace KIgVariaBD.Tests
         }
 
         [Fact]
-        public void DisposeClosesTheChannel()
+        public void DisposeAndSetAppserverReleaseTheChannel()
         {
             KIgVaria kig = Connect();
             kig.Dispose();
             Assert.Throws<COMException>(() => kig.GenerarRMT(new object[] { 1 }));
+
+            // The host takes only a few sessions at once, so channels left open would stall the login.
+            object dataOut;
+            string error;
+            Assert.True(System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < 12; i++)
+                {
+                    kig.Set_Appserver("localhost", Port.ToString());
+                }
+                return kig.ProgramLogin(new object[] { "ana" }, out dataOut, out error);
+            }).Wait(TimeSpan.FromSeconds(30)));
         }
 
         [Fact]
